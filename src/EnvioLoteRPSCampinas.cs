@@ -1,0 +1,57 @@
+using System;
+using System.ServiceModel;
+
+namespace ConsoleApplication1
+{
+    /// <summary>
+    /// Sends a batch through the Campinas services, choosing the service class by environment;
+    /// other environment values throw.
+    /// </summary>
+    class EnvioLoteRPSCampinas : AbstractServicoNFSe
+    {
+        public override String chamaServico(String strUrl, string arqCabecalho, String sNFSeDadosMsg)
+        {
+            String retorno;
+
+            // Only "HOM" and "PRD" are accepted, compared case-sensitively.
+            if (Configuracao.instance().getTipoAmbiente() == "HOM")
+            {
+                retorno = enviaHomologacao(strUrl, arqCabecalho, sNFSeDadosMsg);
+            }
+            else if (Configuracao.instance().getTipoAmbiente() == "PRD")
+            {
+                retorno = enviaProducao(strUrl, arqCabecalho, sNFSeDadosMsg);
+            }
+            else
+            {
+                throw new Exception("Não foi encontrado um valor válido para o tipo ambiente!");
+            }
+
+            return retorno;
+        }
+
+        private String enviaHomologacao(String strUrl, string arqCabecalho, String sNFSeDadosMsg)
+        {
+
+            LoteTreinaRpsService soap = new LoteTreinaRpsService();
+            prepara(strUrl, soap);
+
+            String retorno = String.Empty;
+            retorno = soap.enviar(sNFSeDadosMsg);
+
+            return retorno;
+        }
+
+        private String enviaProducao(String strUrl, string arqCabecalho, String sNFSeDadosMsg)
+        {
+
+            LoteRpsService soap = new LoteRpsService();
+            prepara(strUrl, soap);
+
+            String retorno = String.Empty;
+            retorno = soap.enviar(sNFSeDadosMsg);
+
+            return retorno;
+        }
+    }
+}
