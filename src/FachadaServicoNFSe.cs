@@ -54,7 +54,7 @@ namespace ConsoleApplication1
                             arqLote, arqSaida);
                     break;
                 case TipoNota.MOC:
-                    processa(new EnvioRPSMOC(), strUrl, arqCabecalho,
+                    processa(new EnvioLoteRPSMOC(), strUrl, arqCabecalho,
                             arqLote, arqSaida);
                     break;
                 case TipoNota.NL:
