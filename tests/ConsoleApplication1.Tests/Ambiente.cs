@@ -1,0 +1,172 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography.Xml;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Xml;
+using Xunit;
+
+namespace ConsoleApplication1.Tests
+{
+    /// <summary>
+    /// Shared by every test: an A1 and an A3 test certificate in Mono's "My" store under a temporary
+    /// HOME, and the stand-in server on 127.0.0.1. Tests run one at a time (the dialogs share one display).
+    /// </summary>
+    public class Ambiente : IDisposable
+    {
+        public const string SubjectA1 = "CN=EMPRESA TESTE LTDA:12345678000199, OU=RFB e-CNPJ A1, O=ICP-Brasil, C=BR";
+        public const string SubjectA3 = "CN=EMPRESA TOKEN LTDA:98765432000199, OU=RFB e-CNPJ A3, O=ICP-Brasil, C=BR";
+        static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
+        // the settings file that Configuracao reads beside the exe, as shipped in src/
+        static readonly string NomeIni = Path.GetFileName(Directory.GetFiles(Bin, "*.ini").Single());
+        public readonly string Home = NovaPasta();
+        public readonly string Url;
+        public readonly string PfxA1;
+        private readonly Process standIn;
+
+        public Ambiente()
+        {
+            foreach (string subject in new[] { SubjectA1, SubjectA3 })
+            {
+                string arquivo = Path.Combine(Home, subject.Contains("A3") ? "a3" : "a1");
+                string openssl = "/" + string.Join("/", subject.Split(new[] { ", " }, StringSplitOptions.None).Reverse());
+                Roda("openssl", "req -x509 -newkey rsa:2048 -nodes -days 30 -subj \"" + openssl + "\" -keyout " + arquivo + ".key -out " + arquivo + ".pem");
+                Roda("openssl", "pkcs12 -export -legacy -in " + arquivo + ".pem -inkey " + arquivo + ".key -out " + arquivo + ".pfx -passout pass:1234");
+                Roda("certmgr", "-add -c -p 1234 My " + arquivo + ".pfx");
+            }
+            PfxA1 = Path.Combine(Home, "a1.pfx");
+
+            TcpListener livre = new TcpListener(IPAddress.Loopback, 0);
+            livre.Start();
+            int porta = ((IPEndPoint)livre.LocalEndpoint).Port;
+            livre.Stop();
+            standIn = Process.Start(Inicio("mono", "\"" + Path.Combine(Bin, "NfseStandIn.exe") + "\" " + porta, Home));
+            Url = "http://127.0.0.1:" + porta + "/nfse";
+            for (int tentativa = 0; ; tentativa++)
+            {
+                try { new TcpClient("127.0.0.1", porta).Close(); break; }
+                catch (SocketException) { if (tentativa > 100) throw; Thread.Sleep(100); }
+            }
+        }
+
+        public void Dispose()
+        {
+            standIn.Kill();
+        }
+
+        public static string NovaPasta()
+        {
+            return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "nfse-" + Guid.NewGuid().ToString("N"))).FullName;
+        }
+
+        /// <summary>
+        /// A folder with a copy of the exe, its XSDs and the shipped ini plus the given lines.
+        /// </summary>
+        public string Pasta(string ini, string certificado = SubjectA1)
+        {
+            string pasta = NovaPasta();
+            File.Copy(Path.Combine(Bin, "ConsoleApplication1.exe"), Path.Combine(pasta, "ConsoleApplication1.exe"));
+            Directory.CreateDirectory(Path.Combine(pasta, "xsd"));
+            foreach (string xsd in Directory.GetFiles(Path.Combine(Bin, "xsd"))) File.Copy(xsd, Path.Combine(pasta, "xsd", Path.GetFileName(xsd)));
+            File.WriteAllText(Ini(pasta), File.ReadAllText(Path.Combine(Bin, NomeIni))
+                + "nomeCertificado=" + certificado + "\n" + ini + "\n");
+            return pasta;
+        }
+
+        public static string Ini(string pasta)
+        {
+            return Path.Combine(pasta, NomeIni);
+        }
+
+        /// <summary>
+        /// Runs the program in the folder, as the README's start command does; returns what it printed.
+        /// </summary>
+        public string Executa(string pasta, params string[] argumentos)
+        {
+            return Roda("mono", "ConsoleApplication1.exe " + string.Join(" ", argumentos.Select(a => "\"" + a + "\"")), pasta);
+        }
+
+        public string ExecutaSemTela(string pasta, params string[] argumentos)
+        {
+            return Roda("mono", "ConsoleApplication1.exe " + string.Join(" ", argumentos.Select(a => "\"" + a + "\"")), pasta, false);
+        }
+
+        /// <summary>
+        /// Waits for the window with this title, then sends it keys and text through xdotool.
+        /// </summary>
+        public void Teclas(string titulo, params string[] comandos)
+        {
+            Roda("xdotool", "search --sync --name \"" + titulo + "\"");
+            Thread.Sleep(700);
+            foreach (string comando in comandos) Roda("xdotool", comando);
+        }
+
+        public string Roda(string programa, string argumentos, string pasta = null, bool comTela = true)
+        {
+            using (Process p = Process.Start(Inicio(programa, argumentos, pasta ?? Home, comTela)))
+            {
+                Task<string> saida = p.StandardOutput.ReadToEndAsync(), erro = p.StandardError.ReadToEndAsync();
+                if (!p.WaitForExit(90000))
+                {
+                    p.Kill();
+                    throw new TimeoutException(programa + " " + argumentos);
+                }
+                return saida.Result + erro.Result;
+            }
+        }
+
+        private ProcessStartInfo Inicio(string programa, string argumentos, string pasta, bool comTela = true)
+        {
+            ProcessStartInfo inicio = new ProcessStartInfo(programa, argumentos);
+            inicio.UseShellExecute = false;
+            inicio.RedirectStandardOutput = true;
+            inicio.RedirectStandardError = true;
+            inicio.WorkingDirectory = pasta;
+            inicio.EnvironmentVariables["HOME"] = Home;
+            inicio.EnvironmentVariables["XDG_CONFIG_HOME"] = Path.Combine(Home, ".config");
+            inicio.EnvironmentVariables["MONO_IOMAP"] = "all";
+            if (!comTela) inicio.EnvironmentVariables.Remove("DISPLAY");
+            return inicio;
+        }
+
+        /// <summary>
+        /// The stand-in's answer that the program wrote to the file.
+        /// </summary>
+        public static XmlElement Resposta(string arquivo, string saidaDoPrograma)
+        {
+            Assert.True(File.Exists(arquivo), saidaDoPrograma);
+            XmlDocument doc = new XmlDocument();
+            doc.Load(arquivo);
+            return doc.DocumentElement;
+        }
+
+        public static string Parametro(XmlElement resposta, string nome)
+        {
+            return resposta.SelectSingleNode("Parametro[@nome='" + nome + "']").InnerText;
+        }
+
+        /// <summary>
+        /// Checks every XML-DSig signature in the document and returns how many there are.
+        /// </summary>
+        public static int AssinaturasValidas(XmlDocument doc)
+        {
+            XmlNodeList assinaturas = doc.GetElementsByTagName("Signature", SignedXml.XmlDsigNamespaceUrl);
+            foreach (XmlElement assinatura in assinaturas)
+            {
+                SignedXml signedXml = new SignedXml(doc);
+                signedXml.LoadXml(assinatura);
+                Assert.True(signedXml.CheckSignature(), assinatura.OuterXml);
+            }
+            return assinaturas.Count;
+        }
+    }
+
+    [CollectionDefinition("Ambiente")]
+    public class AmbienteCollection : ICollectionFixture<Ambiente>
+    {
+    }
+}
