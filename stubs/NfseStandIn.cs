@@ -34,10 +34,11 @@ namespace NfseStandIn
 
         static void atende(object estado)
         {
-            using (TcpClient cliente = (TcpClient)estado)
-            using (NetworkStream rede = cliente.GetStream())
+            // any failure of one connection, its stream included, must not end the server
+            try
             {
-                try
+                using (TcpClient cliente = (TcpClient)estado)
+                using (NetworkStream rede = cliente.GetStream())
                 {
                     string[] cabecalho = leCabecalho(rede).Split(new string[] { "\r\n" }, StringSplitOptions.None);
                     string alvo = cabecalho[0].Split(' ')[1];
@@ -76,10 +77,10 @@ namespace NfseStandIn
                     escreve(rede, "HTTP/1.1 " + status + "\r\nContent-Type: text/xml; charset=utf-8\r\nContent-Length: " + bytes.Length + "\r\nConnection: close\r\n\r\n");
                     rede.Write(bytes, 0, bytes.Length);
                 }
-                catch (Exception e)
-                {
-                    Console.WriteLine("Erro: " + e.Message);
-                }
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("Erro: " + e.Message);
             }
         }
 

@@ -21,6 +21,7 @@ namespace ConsoleApplication1.Tests
         public const string SubjectA1 = "CN=EMPRESA TESTE LTDA:12345678000199, OU=RFB e-CNPJ A1, O=ICP-Brasil, C=BR";
         public const string SubjectA3 = "CN=EMPRESA TOKEN LTDA:98765432000199, OU=RFB e-CNPJ A3, O=ICP-Brasil, C=BR";
         static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
+        static readonly string Raiz = Path.Combine(Path.GetTempPath(), "nfse-testes-" + Guid.NewGuid().ToString("N"));
         // the settings file that Configuracao reads beside the exe, as shipped in src/
         static readonly string NomeIni = Path.GetFileName(Directory.GetFiles(Bin, "*.ini").Single());
         public readonly string Home = NovaPasta();
@@ -56,11 +57,12 @@ namespace ConsoleApplication1.Tests
         public void Dispose()
         {
             standIn.Kill();
+            Directory.Delete(Raiz, true);
         }
 
         public static string NovaPasta()
         {
-            return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "nfse-" + Guid.NewGuid().ToString("N"))).FullName;
+            return Directory.CreateDirectory(Path.Combine(Raiz, Guid.NewGuid().ToString("N"))).FullName;
         }
 
         /// <summary>
