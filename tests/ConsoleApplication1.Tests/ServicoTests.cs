@@ -50,7 +50,7 @@ namespace ConsoleApplication1.Tests
             Assert.Equal("/nfse", resposta.GetAttribute("url"));
             if (servicoEsperado[1] != null) Assert.Equal(Cabecalho, Ambiente.Parametro(resposta, servicoEsperado[1]));
             if (servico == "SP") Assert.Equal("1", Ambiente.Parametro(resposta, "VersaoSchema"));
-            Assert.Equal(servicoEsperado[1] == null ? 1 + (servico == "SP" ? 1 : 0) : 2, resposta.SelectNodes("Parametro").Count);
+            Assert.Equal(1 + (servicoEsperado[1] != null ? 1 : 0) + (servico == "SP" ? 1 : 0), resposta.SelectNodes("Parametro").Count);
             if (dados == Dados) Assert.Equal(Dados, Ambiente.Parametro(resposta, servicoEsperado[2]));
             return resposta;
         }
@@ -106,7 +106,7 @@ namespace ConsoleApplication1.Tests
             XmlDocument enviado = new XmlDocument();
             enviado.LoadXml(Ambiente.Parametro(resposta, "MensagemXML"));
             Assert.Equal(1, Ambiente.AssinaturasValidas(enviado));
-            Assert.Equal("7", enviado.DocumentElement.InnerText.Substring(0, 1));
+            Assert.Equal("7", enviado.SelectSingleNode("//NumeroLote").InnerText);
         }
 
         [Theory]
