@@ -89,12 +89,30 @@ namespace ConsoleApplication1.Tests
         /// </summary>
         public string Executa(string pasta, params string[] argumentos)
         {
-            return Roda("mono", "ConsoleApplication1.exe " + string.Join(" ", argumentos.Select(a => "\"" + a + "\"")), pasta);
+            return Roda("mono", LinhaDeComando(argumentos), pasta);
         }
 
         public string ExecutaSemTela(string pasta, params string[] argumentos)
         {
-            return Roda("mono", "ConsoleApplication1.exe " + string.Join(" ", argumentos.Select(a => "\"" + a + "\"")), pasta, false);
+            return Roda("mono", LinhaDeComando(argumentos), pasta, false);
+        }
+
+        private static string LinhaDeComando(string[] argumentos)
+        {
+            return "ConsoleApplication1.exe " + string.Join(" ", argumentos.Select(a => "\"" + a + "\""));
+        }
+
+        /// <summary>
+        /// Runs a web-service job on the header and data, in a new folder with these ini lines, and
+        /// returns the stand-in's reply that the program wrote.
+        /// </summary>
+        public XmlElement Chama(string ini, string job, string cabecalho, string dados, string arquivo = "dados.xml")
+        {
+            string pasta = Pasta(ini);
+            File.WriteAllText(Path.Combine(pasta, "cab.xml"), cabecalho);
+            File.WriteAllText(Path.Combine(pasta, arquivo), dados);
+            string saida = Executa(pasta, job, Url, "cab.xml", arquivo, "saida.xml");
+            return Resposta(Path.Combine(pasta, "saida.xml"), saida);
         }
 
         /// <summary>

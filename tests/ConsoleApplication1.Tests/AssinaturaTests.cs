@@ -58,11 +58,7 @@ namespace ConsoleApplication1.Tests
         /// </summary>
         private XmlDocument Envia(string ini, string job, string dados, out XmlElement resposta, string arquivo = "dados.xml")
         {
-            string pasta = ambiente.Pasta(ini);
-            File.WriteAllText(Path.Combine(pasta, "cab.xml"), "<cabecalho/>");
-            File.WriteAllText(Path.Combine(pasta, arquivo), dados);
-            string saida = ambiente.Executa(pasta, job, ambiente.Url, "cab.xml", arquivo, "saida.xml");
-            resposta = Ambiente.Resposta(Path.Combine(pasta, "saida.xml"), saida);
+            resposta = ambiente.Chama(ini, job, "<cabecalho/>", dados, arquivo);
             XmlDocument enviado = new XmlDocument();
             enviado.LoadXml(resposta.LastChild.InnerText);
             return enviado;

@@ -38,12 +38,7 @@ namespace ConsoleApplication1.Tests
         /// </summary>
         private XmlElement Verifica(string job, string cidade, string servico, string operacao, string dados = Dados)
         {
-            string pasta = ambiente.Pasta("tipoNota=" + cidade + "\ntipoAmb=PRD");
-            File.WriteAllText(Path.Combine(pasta, "cab.xml"), Cabecalho);
-            File.WriteAllText(Path.Combine(pasta, "dados.xml"), dados);
-            string saida = ambiente.Executa(pasta, job, ambiente.Url, "cab.xml", "dados.xml", "saida.xml");
-
-            XmlElement resposta = Ambiente.Resposta(Path.Combine(pasta, "saida.xml"), saida);
+            XmlElement resposta = ambiente.Chama("tipoNota=" + cidade + "\ntipoAmb=PRD", job, Cabecalho, dados);
             string[] servicoEsperado = Servicos[servico];
             Assert.Equal(operacao, resposta.GetAttribute("operacao"));
             Assert.Equal(servicoEsperado[0], resposta.GetAttribute("namespace"));
