@@ -31,14 +31,20 @@ namespace ConsoleApplication1.Tests
 
         public Ambiente()
         {
-            foreach (string subject in new[] { SubjectA1, SubjectA3 })
+            string mono = Path.Combine(Home, ".config", ".mono");
+            do
             {
-                string arquivo = Path.Combine(Home, subject.Contains("A3") ? "a3" : "a1");
-                string openssl = "/" + string.Join("/", subject.Split(new[] { ", " }, StringSplitOptions.None).Reverse());
-                Roda("openssl", "req -x509 -newkey rsa:2048 -nodes -days 30 -subj \"" + openssl + "\" -keyout " + arquivo + ".key -out " + arquivo + ".pem");
-                Roda("openssl", "pkcs12 -export -legacy -in " + arquivo + ".pem -inkey " + arquivo + ".key -out " + arquivo + ".pfx -passout pass:1234");
-                Roda("certmgr", "-add -c -p 1234 My " + arquivo + ".pfx");
+                if (Directory.Exists(mono)) Directory.Delete(mono, true);
+                foreach (string subject in new[] { SubjectA1, SubjectA3 })
+                {
+                    string arquivo = Path.Combine(Home, subject.Contains("A3") ? "a3" : "a1");
+                    string openssl = "/" + string.Join("/", subject.Split(new[] { ", " }, StringSplitOptions.None).Reverse());
+                    Roda("openssl", "req -x509 -newkey rsa:2048 -nodes -days 30 -subj \"" + openssl + "\" -keyout " + arquivo + ".key -out " + arquivo + ".pem");
+                    Roda("openssl", "pkcs12 -export -legacy -in " + arquivo + ".pem -inkey " + arquivo + ".key -out " + arquivo + ".pfx -passout pass:1234");
+                    Roda("certmgr", "-add -c -p 1234 My " + arquivo + ".pfx");
+                }
             }
+            while (Directory.GetFiles(Path.Combine(mono, "keypairs")).Any(MonoPerdeAChave));
             PfxA1 = Path.Combine(Home, "a1.pfx");
 
             TcpListener livre = new TcpListener(IPAddress.Loopback, 0);
@@ -60,18 +66,31 @@ namespace ConsoleApplication1.Tests
             Directory.Delete(Raiz, true);
         }
 
+        /// <summary>
+        /// Mono stores each key component padded to full length; its X509Store then drops a key in
+        /// which one begins with a zero byte before one below 0x80 (BoringSSL refuses that integer).
+        /// </summary>
+        private static bool MonoPerdeAChave(string keypair)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.Load(keypair);
+            return doc.SelectNodes("//RSAKeyValue/*").Cast<XmlNode>()
+                .Select(componente => Convert.FromBase64String(componente.InnerText))
+                .Any(bytes => bytes.Length > 1 && bytes[0] == 0 && bytes[1] < 0x80);
+        }
+
         public static string NovaPasta()
         {
             return Directory.CreateDirectory(Path.Combine(Raiz, Guid.NewGuid().ToString("N"))).FullName;
         }
 
         /// <summary>
-        /// A folder with a copy of the exe, its XSDs and the shipped ini plus the given lines.
+        /// A folder with a copy of the exe, the CSP stand-in, the XSDs and the shipped ini plus the given lines.
         /// </summary>
         public string Pasta(string ini, string certificado = SubjectA1)
         {
             string pasta = NovaPasta();
-            File.Copy(Path.Combine(Bin, "ConsoleApplication1.exe"), Path.Combine(pasta, "ConsoleApplication1.exe"));
+            foreach (string arquivo in new[] { "ConsoleApplication1.exe", "libadvapi32.so" }) File.Copy(Path.Combine(Bin, arquivo), Path.Combine(pasta, arquivo));
             Directory.CreateDirectory(Path.Combine(pasta, "xsd"));
             foreach (string xsd in Directory.GetFiles(Path.Combine(Bin, "xsd"))) File.Copy(xsd, Path.Combine(pasta, "xsd", Path.GetFileName(xsd)));
             File.WriteAllText(Ini(pasta), File.ReadAllText(Path.Combine(Bin, NomeIni))

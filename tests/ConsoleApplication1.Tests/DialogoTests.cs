@@ -64,21 +64,25 @@ namespace ConsoleApplication1.Tests
         [Fact]
         public void ConfigAbreComOsValoresEGravaNoOk()
         {
-            string pasta = ambiente.Pasta("tipoNota=RJ\ntipoAmb=HOM\nproxySenha=099098097", "CN=Inexistente");
+            string pasta = ambiente.Pasta("tipoNota=RJ\ntipoAmb=HOM\nproxySenha=099098097", Ambiente.SubjectA3);
             Task<string> execucao = Task.Run(() => ambiente.Executa(pasta, "config"));
-            // certificate (none selected -> first of the store), CSP, PIN, remember, city (RJ -> Campinas),
+            // certificate (the ini's), CSP (the stand-in's), PIN, remember, city (RJ -> Campinas),
             // environment (HOM -> PRD), proxy URL, user, password ("abc" -> "abc9")
-            ambiente.Teclas("Configura", "key Down Tab Tab Tab Tab Down Tab Down Tab Tab Tab End", "type 9", "key Return");
+            ambiente.Teclas("Configura", "key Tab Down Tab", "type 4321", "key Tab space Tab Down Tab Down Tab Tab Tab End", "type 9", "key Return");
             execucao.Wait();
 
             IniFile ini = new IniFile(Ambiente.Ini(pasta));
-            Assert.Contains(ini.IniReadValue("NFe", "nomeCertificado"), new[] { Ambiente.SubjectA1, Ambiente.SubjectA3 });
+            Assert.Equal(Ambiente.SubjectA3, ini.IniReadValue("NFe", "nomeCertificado"));
+            Assert.Equal("Stand-in CSP do token", ini.IniReadValue("NFe", "nomeCSP"));
+            Assert.Equal("1", ini.IniReadValue("NFe", "tipoCSP"));
+            Assert.Equal("049050051052", ini.IniReadValue("NFe", "senhaCertificado"));
+            Assert.Equal("S", ini.IniReadValue("NFe", "lembrarSenha"));
             Assert.Equal("Campinas", ini.IniReadValue("NFe", "tipoNota"));
             Assert.StartsWith("PRD", ini.IniReadValue("NFe", "tipoAmb"));
             Assert.Equal("057099098097", ini.IniReadValue("NFe", "proxySenha"));
             Assert.Equal("xsd", ini.IniReadValue("NFe", "pastaXSD"));
 
-            // the next operation uses what was chosen
+            // the next operation uses what was chosen, without asking the PIN (no display)
             File.WriteAllText(Path.Combine(pasta, "dados.xml"), "<dados/>");
             string saida = ambiente.ExecutaSemTela(pasta, "consultalote", ambiente.Url, "dados.xml", "dados.xml", "saida.xml");
             Assert.Equal("consultarLote", Ambiente.Resposta(Path.Combine(pasta, "saida.xml"), saida).GetAttribute("operacao"));
