@@ -40,11 +40,10 @@ namespace ConsoleApplication1
             {
                 WebProxy webproxy = null;
 
-                // The configured values are used as keys into AppSettings, so the proxy address,
-                // user and password come from the application's configuration file.
-                String url = ConfigurationSettings.AppSettings[getProxyURL()];
-                String usuario = ConfigurationSettings.AppSettings[getProxyUsuario()];
-                String senha = ConfigurationSettings.AppSettings[getProxySenha()];
+                // The configured values are the proxy's address, user and password.
+                String url = getProxyURL();
+                String usuario = getProxyUsuario();
+                String senha = getProxySenha();
                 ICredentials credentials = new NetworkCredential(usuario, senha);
                 // The second argument bypasses the proxy for local addresses.
                 webproxy = new WebProxy(url, true, null, credentials);

@@ -224,6 +224,13 @@ namespace ConsoleApplication1
                     throw;
                 }
 
+                signedXml.AddReference(reference);
+                signedXml.ComputeSignature();
+                KeyInfo keyInfo = new KeyInfo();
+                keyInfo.AddClause(new KeyInfoX509Data(cert));
+                signedXml.KeyInfo = keyInfo;
+                // Every element here has an Id, so the signature goes to the parent, as in the other overload.
+                node.ParentNode.AppendChild(xmlDoc.ImportNode(signedXml.GetXml(), true));
             }
 
             return xmlDoc;
@@ -359,6 +366,8 @@ namespace ConsoleApplication1
                         CspParameters cspParam = new CspParameters();
                         cspParam.ProviderName = csp.Name;
                         cspParam.ProviderType = csp.Type;
+                        // The key already in the CSP's default container; never a new random key.
+                        cspParam.Flags = CspProviderFlags.UseDefaultKeyContainer | CspProviderFlags.UseExistingKey;
                         RSACryptoServiceProvider rsaProvider = new RSACryptoServiceProvider(cspParam);
                         signedXml.SigningKey = rsaProvider;
                     }

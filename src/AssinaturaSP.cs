@@ -161,8 +161,8 @@ namespace ConsoleApplication1
             sb.Append(obtemCampo("TributacaoRPS", elemento));
             sb.Append(obtemCampo("StatusRPS", elemento));
             sb.Append(obtemCampo("ISSRetido", elemento).Equals("true") ? "S" : "N");
-            sb.Append(obtemCampo("ValorServicos", elemento).Replace(".", "").PadLeft(15, '0'));
-            sb.Append(obtemCampo("ValorDeducoes", elemento).Replace(".", "").PadLeft(15, '0'));
+            sb.Append(obtemCampoNumerico("ValorServicos", elemento, 15, 2));
+            sb.Append(obtemCampoNumerico("ValorDeducoes", elemento, 15, 2));
             sb.Append(obtemCampo("CodigoServico", elemento).PadLeft(5, '0'));
 
             string cnpj;
@@ -210,12 +210,20 @@ namespace ConsoleApplication1
             string tipoRecolhimento = obtemCampo("TipoRecolhimento", elemento);
             sb.Append((tipoRecolhimento == "A") ? "N" : "S");
             
-            double valorTotal = double.Parse(obtemCampoNumerico("Itens/Item/ValorTotal", elemento, 15, 2));
+            double valorTotal = 0;
+            foreach (XmlNode item in elemento.SelectNodes("Itens/Item"))
+            {
+                valorTotal += double.Parse(obtemCampoNumerico("ValorTotal", item, 15, 2));
+            }
             double valorDeducao;
 
             if (obtemCampo("Deducoes", elemento).Length > 0)
             {
-                valorDeducao = double.Parse(obtemCampoNumerico("Deducoes/Deducao/ValorDeduzir", elemento, 15, 2));
+                valorDeducao = 0;
+                foreach (XmlNode deducao in elemento.SelectNodes("Deducoes/Deducao"))
+                {
+                    valorDeducao += double.Parse(obtemCampoNumerico("ValorDeduzir", deducao, 15, 2));
+                }
             }
             else valorDeducao = 0;
             sb.Append((valorTotal - valorDeducao).ToString().PadLeft(15, '0'));

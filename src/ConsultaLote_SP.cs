@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 
 namespace ConsoleApplication1
 {
@@ -16,7 +17,7 @@ namespace ConsoleApplication1
 
             // A request whose root carries the p1 prefix on PedidoConsultaNFe goes to ConsultaNFe;
             // every other request, including period queries, goes to ConsultaLote.
-            if (sNFSeDadosMsg.Contains("<p1:PedidoConsultaNFe"))
+            if (Regex.IsMatch(sNFSeDadosMsg, "<p1:PedidoConsultaNFe[\\s>]"))
             {
                 retorno = soap.ConsultaNFe(1, sNFSeDadosMsg);
             }

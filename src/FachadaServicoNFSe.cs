@@ -369,18 +369,15 @@ namespace ConsoleApplication1
                             arqConsulta, arqSaida);
                     break;
                 case TipoNota.SP:
-                    // Each matching root is signed in turn, and the path is updated to the signed
-                    // file. Because "<p1:PedidoConsultaNFe" is also a prefix of
-                    // "<p1:PedidoConsultaNFePeriodo", a period query signs twice. The second pass
-                    // reads the already signed file and writes to the same name, since that name
-                    // no longer ends in a bare ".xml" that would be replaced.
+                    // The root whose whole name matches is signed, and the path is updated to the
+                    // signed file.
                     String sXML = leArquivo(arqConsulta);
                     foreach (String item in new String[] {
                               "p1:PedidoConsultaLote",
                               "p1:PedidoConsultaNFePeriodo",
                               "p1:PedidoConsultaNFe"})
                     {
-                        if (sXML.Contains("<" + item))
+                        if (Regex.IsMatch(sXML, "<" + item + "[\\s>]"))
                         {
                             arqConsulta = assinaXML(item, arqConsulta, ".assinado.xml");
                         }

@@ -61,13 +61,15 @@ namespace ConsoleApplication1
             // Schemas are reloaded and recompiled on every call, from the patterns configured for
             // this tipo.
             carregaXSD(tipo);
+            erros.Clear();
             XmlReaderSettings settings = new XmlReaderSettings();
             settings.Schemas.Add(schemas);
             settings.ValidationType = ValidationType.Schema;
             settings.ValidationEventHandler += new ValidationEventHandler(validationHandler);
-            XmlReader reader = XmlReader.Create(nomeArquivo, settings);
-            while (reader.Read()) { };
-            reader.Close();
+            using (XmlReader reader = XmlReader.Create(nomeArquivo, settings))
+            {
+                while (reader.Read()) { };
+            }
             return erros.ToArray();
         }
 
@@ -81,6 +83,7 @@ namespace ConsoleApplication1
                 Console.WriteLine("Carregando XSD: " + file.FullName);
                 XmlTextReader r = new XmlTextReader(file.FullName);
                 xmlSchemaSet.Add(null, r);
+                r.Close();
             }
             // Compile resolves includes and imports across all loaded files and throws if the set
             // is inconsistent, so the set is stored only after it compiles.

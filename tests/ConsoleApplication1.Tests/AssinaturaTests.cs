@@ -114,25 +114,32 @@ namespace ConsoleApplication1.Tests
             Assert.False(File.Exists(Path.Combine(pasta, "saida.xml")));
         }
 
-        [Fact]
-        public void EnvioCompletoSPAssinaCadaRpsEOPedido()
+        [Theory]
+        [InlineData("100.00")]
+        [InlineData("100")]
+        public void EnvioCompletoSPAssinaCadaRpsEOPedido(string valorServicos)
         {
             XmlElement resposta;
-            XmlDocument enviado = Envia("tipoNota=SP", "enviocompleto", string.Format(LoteSP, "12345678"), out resposta);
+            XmlDocument enviado = Envia("tipoNota=SP", "enviocompleto", string.Format(LoteSP, "12345678").Replace("100.00", valorServicos), out resposta);
 
             Assert.Equal("EnvioLoteRPS", resposta.GetAttribute("operacao"));
             Assert.True(AssinadoPeloCertificado(StringSP, enviado.SelectSingleNode("//RPS/Assinatura").InnerText));
             Assert.Equal(1, Ambiente.AssinaturasValidas(enviado));
         }
 
-        [Fact]
-        public void EnvioCompletoCampinasUsaOHashDoRps()
+        [Theory]
+        [InlineData("<Itens><Item><ValorTotal>100.5</ValorTotal></Item></Itens>", "000000000010050000000000000000")]
+        [InlineData("<Itens><Item><ValorTotal>100</ValorTotal></Item><Item><ValorTotal>20.5</ValorTotal></Item></Itens><Deducoes>"
+            + "<Deducao><ValorDeduzir>10</ValorDeduzir></Deducao><Deducao><ValorDeduzir>10</ValorDeduzir></Deducao></Deducoes>", "000000000010050000000000002000")]
+        public void EnvioCompletoCampinasUsaOHashDoRps(string itens, string valores)
         {
             XmlElement resposta;
-            XmlDocument enviado = Envia("tipoNota=Campinas\ntipoAmb=PRD", "enviocompleto", string.Format(LoteCampinas, "12345678"), out resposta);
+            string lote = string.Format(LoteCampinas, "12345678").Replace("<Itens><Item><ValorTotal>100.5</ValorTotal></Item></Itens>", itens);
+            XmlDocument enviado = Envia("tipoNota=Campinas\ntipoAmb=PRD", "enviocompleto", lote, out resposta);
 
             Assert.Equal("enviar", resposta.GetAttribute("operacao"));
-            string hash = BitConverter.ToString(new SHA1CryptoServiceProvider().ComputeHash(Encoding.ASCII.GetBytes(StringCampinas))).Replace("-", "").ToLower();
+            string texto = StringCampinas.Replace("000000000010050000000000000000", valores);
+            string hash = BitConverter.ToString(new SHA1CryptoServiceProvider().ComputeHash(Encoding.ASCII.GetBytes(texto))).Replace("-", "").ToLower();
             Assert.Equal(hash, enviado.SelectSingleNode("//RPS/Assinatura").InnerText);
             Assert.Equal(1, Ambiente.AssinaturasValidas(enviado));
         }

@@ -131,6 +131,7 @@ namespace ConsoleApplication1.Tests
 
         [Theory]
         [InlineData("p1:PedidoConsultaLote", "ConsultaLote")]
+        [InlineData("p1:PedidoConsultaNFePeriodo", "ConsultaLote")]
         [InlineData("p1:PedidoConsultaNFe", "ConsultaNFe")]
         public void ConsultaLoteSPAssinaEEscolheAOperacao(string raiz, string operacao)
         {
@@ -140,6 +141,9 @@ namespace ConsoleApplication1.Tests
             enviado.LoadXml(Ambiente.Parametro(resposta, "MensagemXML"));
             Assert.Equal(raiz, enviado.DocumentElement.Name);
             Assert.Equal(1, Ambiente.AssinaturasValidas(enviado));
+            // signed once: only the root whose whole name matches
+            string pasta = Path.GetDirectoryName(new System.Uri(resposta.OwnerDocument.BaseURI).LocalPath);
+            Assert.False(File.Exists(Path.Combine(pasta, "dados.assinado.assinado.xml")));
         }
 
         [Theory]
@@ -169,13 +173,10 @@ namespace ConsoleApplication1.Tests
         }
 
         [Fact]
-        public void ProxyDoAppConfig()
+        public void ProxyDoIni()
         {
-            // proxyURL, proxyUsuario and proxySenha name appSettings keys; the password key is stored encoded
-            string pasta = ambiente.Pasta("proxyURL=proxy.url\nproxyUsuario=proxy.usuario\nproxySenha=097104110101115046121120111114112");
-            File.WriteAllText(Path.Combine(pasta, "ConsoleApplication1.exe.config"),
-                "<configuration><appSettings><add key=\"proxy.url\" value=\"" + ambiente.Url.Replace("/nfse", "/") + "\"/>"
-                + "<add key=\"proxy.usuario\" value=\"fulano\"/><add key=\"proxy.senha\" value=\"segredo\"/></appSettings></configuration>");
+            // the proxy's address, user and password, the password stored encoded
+            string pasta = ambiente.Pasta("proxyURL=" + ambiente.Url.Replace("/nfse", "/") + "\nproxyUsuario=fulano\nproxySenha=111100101114103101115");
             File.WriteAllText(Path.Combine(pasta, "dados.xml"), Dados);
             // a host that is not local, so that the proxy is not bypassed; only the stand-in, as proxy, sees it
             string saida = ambiente.Executa(pasta, "enviarps", "http://nfse.exemplo.invalid/nfse", "dados.xml", "dados.xml", "saida.xml");
