@@ -19,7 +19,7 @@ namespace ConsoleApplication1
         /// </summary>
         /// <param name="strUrl">URL para o servico que devera ser invocado</param>
         /// <returns>String contendo o retorno do servico de NFS-e (XML</returns>
-        public abstract String chamaServico(String strUrl, String arqCabecalho, String sNFSeDadosMsg);
+        public abstract String chamaServico(String strUrl, String sNFSeCabec, String sNFSeDadosMsg);
 
         /// <summary>
         /// Prepara conexao que sera chamada
@@ -127,7 +127,7 @@ namespace ConsoleApplication1
         /// <returns>tipo do CSP configurado</returns>
         protected int getTipoCsp()
         {
-            return Assinatura.instance().getTipoProcedorCSP();
+            return Assinatura.instance().getTipoProvedorCSP();
         }
     }
 }

@@ -62,7 +62,7 @@ namespace ConsoleApplication1
 
         public string getSenhaCertificado()
         {
-            return getConfiguracao().getSenhacertificado();
+            return getConfiguracao().getSenhaCertificado();
         }
         
         public int getTimeOut()
@@ -80,7 +80,7 @@ namespace ConsoleApplication1
             return getConfiguracao().getNomeCSP();
         }
 
-        public int getTipoProcedorCSP() {
+        public int getTipoProvedorCSP() {
             return getConfiguracao().getTipoCSP();
         }
 
@@ -156,10 +156,10 @@ namespace ConsoleApplication1
                     }
                 }
             }
-            catch (Exception Ex)
+            catch (Exception ex)
             {
                 
-                System.Console.WriteLine("Erro ao obter a lista de CSP's: " + Ex.Message + "\n" + Ex.StackTrace);
+                System.Console.WriteLine("Erro ao obter a lista de CSP's: " + ex.Message + "\n" + ex.StackTrace);
             }
         
             return csps;
@@ -336,7 +336,7 @@ namespace ConsoleApplication1
 
                         if (Configuracao.instance().getLembrarSenha())
                         {
-                            TokenUtil.LogarToken(getSenhaCertificado(), getTipoProcedorCSP(), getProvedorCSP());
+                            TokenUtil.LogarToken(getSenhaCertificado(), getTipoProvedorCSP(), getProvedorCSP());
                         }
                     }
                     // For tokens, reading PrivateKey is the step that can raise the incorrect-PIN
@@ -506,7 +506,7 @@ namespace ConsoleApplication1
 
                     if (Configuracao.instance().getLembrarSenha())
                     {
-                        TokenUtil.LogarToken(getSenhaCertificado(), getTipoProcedorCSP(), getProvedorCSP());
+                        TokenUtil.LogarToken(getSenhaCertificado(), getTipoProvedorCSP(), getProvedorCSP());
                     }
                 }
             }

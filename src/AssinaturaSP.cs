@@ -31,9 +31,9 @@ namespace ConsoleApplication1
         {
             XmlDocument oDocNFE = carregaDocumento(arquivoEntrada);
             AssinadorSP assinador = new AssinadorSP(certificado);
-            XmlNodeList oListaRPx = oDocNFE.GetElementsByTagName(nomeTag);
+            XmlNodeList oListaDetalhe = oDocNFE.GetElementsByTagName(nomeTag);
 
-            foreach (XmlNode node in oListaRPx)//typically only one nodeList
+            foreach (XmlNode node in oListaDetalhe)//typically only one nodeList
             {
                 string toSign = montaStringCancelamento(node);
                 string signature = assinador.assinatura(toSign);
@@ -445,7 +445,7 @@ namespace ConsoleApplication1
             senha = CriptografiaAscii(senha);
             getIniFile().IniWriteValue(SECAO, CHAVE_SENHA_CERTIFICADO, senha);
         }
-        public String getSenhacertificado()
+        public String getSenhaCertificado()
         {
             String senha = DescriptografarAscii(getIniFile().IniReadValue(SECAO, CHAVE_SENHA_CERTIFICADO));
             return senha;

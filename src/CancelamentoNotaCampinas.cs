@@ -11,7 +11,7 @@ namespace ConsoleApplication1
     class CancelamentoNotaCampinas : AbstractServicoNFSe
     {
 
-    public override String chamaServico(String strUrl, string arqCabecalho, String sNFSeDadosMsg)
+    public override String chamaServico(String strUrl, string sNFSeCabec, String sNFSeDadosMsg)
         {
             String retorno;
 
@@ -19,11 +19,11 @@ namespace ConsoleApplication1
             // before any call is made.
             if (Configuracao.instance().getTipoAmbiente() == "HOM")
             {
-                retorno = cancelaHomologacao(strUrl, arqCabecalho, sNFSeDadosMsg);
+                retorno = cancelaHomologacao(strUrl, sNFSeCabec, sNFSeDadosMsg);
             }
             else if (Configuracao.instance().getTipoAmbiente() == "PRD")
             {
-                retorno = cancelaProducao(strUrl, arqCabecalho, sNFSeDadosMsg);
+                retorno = cancelaProducao(strUrl, sNFSeCabec, sNFSeDadosMsg);
             }
             else
             {
@@ -36,7 +36,7 @@ namespace ConsoleApplication1
         /// <summary>
         /// This service takes only the data message, so the header is not sent.
         /// </summary>
-        private String cancelaHomologacao(String strUrl, string arqCabecalho, String sNFSeDadosMsg)
+        private String cancelaHomologacao(String strUrl, string sNFSeCabec, String sNFSeDadosMsg)
         {
 
             LoteTreinaRpsService soap = new LoteTreinaRpsService();
@@ -49,7 +49,7 @@ namespace ConsoleApplication1
             return retorno;
         }
 
-        private String cancelaProducao(String strUrl, string arqCabecalho, String sNFSeDadosMsg)
+        private String cancelaProducao(String strUrl, string sNFSeCabec, String sNFSeDadosMsg)
         {
 
             LoteRpsService soap = new LoteRpsService();

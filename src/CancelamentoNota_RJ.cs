@@ -7,7 +7,7 @@ namespace ConsoleApplication1
     /// </summary>
     class CancelamentoNota_RJ : AbstractServicoNFSe
     {
-        public override String chamaServico(String strUrl, string arqCabecalho, string sNFSeDadosMsg)
+        public override String chamaServico(String strUrl, string sNFSeCabec, string sNFSeDadosMsg)
         {
             Nfse soap = new Nfse();
             prepara(strUrl, soap);

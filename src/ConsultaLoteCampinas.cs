@@ -9,18 +9,18 @@ namespace ConsoleApplication1
     /// </summary>
     class ConsultaLoteCampinas : AbstractServicoNFSe
     {
-        public override String chamaServico(String strUrl, string arqCabecalho, String sNFSeDadosMsg)
+        public override String chamaServico(String strUrl, string sNFSeCabec, String sNFSeDadosMsg)
         {
             String retorno = String.Empty;
 
             // Only "HOM" and "PRD" are accepted, compared case-sensitively.
             if (Configuracao.instance().getTipoAmbiente() == "HOM")
             {
-                retorno = consultaLoteHomologacao(strUrl, arqCabecalho, sNFSeDadosMsg);
+                retorno = consultaLoteHomologacao(strUrl, sNFSeCabec, sNFSeDadosMsg);
             }
             else if (Configuracao.instance().getTipoAmbiente() == "PRD")
             {
-                retorno = consultaLoteProducao(strUrl, arqCabecalho, sNFSeDadosMsg);
+                retorno = consultaLoteProducao(strUrl, sNFSeCabec, sNFSeDadosMsg);
             }
             else
             {
@@ -30,7 +30,7 @@ namespace ConsoleApplication1
             return retorno;
         }
 
-        private String consultaLoteProducao(String strUrl, string arqCabecalho, String sNFSeDadosMsg)
+        private String consultaLoteProducao(String strUrl, string sNFSeCabec, String sNFSeDadosMsg)
         {
 
             LoteRpsService soap = new LoteRpsService();
@@ -42,7 +42,7 @@ namespace ConsoleApplication1
             return retorno;
         }
 
-        private String consultaLoteHomologacao(String strUrl, string arqCabecalho, String sNFSeDadosMsg)
+        private String consultaLoteHomologacao(String strUrl, string sNFSeCabec, String sNFSeDadosMsg)
         {
 
             LoteTreinaRpsService soap = new LoteTreinaRpsService();

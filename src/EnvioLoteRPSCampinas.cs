@@ -9,18 +9,18 @@ namespace ConsoleApplication1
     /// </summary>
     class EnvioLoteRPSCampinas : AbstractServicoNFSe
     {
-        public override String chamaServico(String strUrl, string arqCabecalho, String sNFSeDadosMsg)
+        public override String chamaServico(String strUrl, string sNFSeCabec, String sNFSeDadosMsg)
         {
             String retorno;
 
             // Only "HOM" and "PRD" are accepted, compared case-sensitively.
             if (Configuracao.instance().getTipoAmbiente() == "HOM")
             {
-                retorno = enviaHomologacao(strUrl, arqCabecalho, sNFSeDadosMsg);
+                retorno = enviaHomologacao(strUrl, sNFSeCabec, sNFSeDadosMsg);
             }
             else if (Configuracao.instance().getTipoAmbiente() == "PRD")
             {
-                retorno = enviaProducao(strUrl, arqCabecalho, sNFSeDadosMsg);
+                retorno = enviaProducao(strUrl, sNFSeCabec, sNFSeDadosMsg);
             }
             else
             {
@@ -30,7 +30,7 @@ namespace ConsoleApplication1
             return retorno;
         }
 
-        private String enviaHomologacao(String strUrl, string arqCabecalho, String sNFSeDadosMsg)
+        private String enviaHomologacao(String strUrl, string sNFSeCabec, String sNFSeDadosMsg)
         {
 
             LoteTreinaRpsService soap = new LoteTreinaRpsService();
@@ -42,7 +42,7 @@ namespace ConsoleApplication1
             return retorno;
         }
 
-        private String enviaProducao(String strUrl, string arqCabecalho, String sNFSeDadosMsg)
+        private String enviaProducao(String strUrl, string sNFSeCabec, String sNFSeDadosMsg)
         {
 
             LoteRpsService soap = new LoteRpsService();

@@ -11,7 +11,7 @@ namespace ConsoleApplication1
     /// </summary>
     class EnvioRPS_RJ : AbstractServicoNFSe
     {
-        public override String chamaServico(String strUrl, string arqCabecalho, String sNFSeDadosMsg)
+        public override String chamaServico(String strUrl, string sNFSeCabec, String sNFSeDadosMsg)
         {
             Nfse soap = new Nfse();
             prepara(strUrl, soap);

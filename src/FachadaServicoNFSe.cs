@@ -162,13 +162,13 @@ namespace ConsoleApplication1
             }
         }
 
-        private bool isArquivoLote(String arqAssinadoLote)
+        private bool isArquivoLote(String arqLote)
         {
-            String stringTemp = leArquivo(arqAssinadoLote);
+            String sXML = leArquivo(arqLote);
             // These matches are plain substring checks. The ReqEnvioLoteRPS check requires a
             // namespace prefix and a trailing space, as in "<ns:ReqEnvioLoteRPS ".
-            if (stringTemp.Contains("<EnviarLoteRpsEnvio") ||
-                stringTemp.Contains("<PedidoEnvioLoteRPS") || stringTemp.Contains(":ReqEnvioLoteRPS "))
+            if (sXML.Contains("<EnviarLoteRpsEnvio") ||
+                sXML.Contains("<PedidoEnvioLoteRPS") || sXML.Contains(":ReqEnvioLoteRPS "))
             {
                 return true;
             }
@@ -307,11 +307,11 @@ namespace ConsoleApplication1
                 // SP signs in two steps. First each Detalhe goes to an intermediate
                 // .assinadocanc.xml file, then the whole PedidoCancelamentoNFe is signed from that
                 // file into .assinado.xml.
-                String arqAssinado2 = Regex.Replace(arqCancelamento, "(?i)\\.xml$", ".assinadocanc.xml");
+                String arqAssinadoDetalhe = Regex.Replace(arqCancelamento, "(?i)\\.xml$", ".assinadocanc.xml");
                 Assinatura.instance().assinaSP("Detalhe", arqCancelamento,
-                                              arqAssinado2);
+                                              arqAssinadoDetalhe);
                 Assinatura.instance().assinaXML("PedidoCancelamentoNFe",
-                                          arqAssinado2, arqAssinado);
+                                          arqAssinadoDetalhe, arqAssinado);
             }
             else if (isNotaCampinas())
             {

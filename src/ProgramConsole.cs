@@ -126,9 +126,9 @@ namespace ConsoleApplication1
 				}
                 
             }
-            catch (GalvefenParamException e0)
+            catch (GalvefenParamException e)
             {
-                Console.WriteLine(e0.Message);
+                Console.WriteLine(e.Message);
                 Console.WriteLine();
                 exibeInstrucoes();
             }

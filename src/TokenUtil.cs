@@ -52,7 +52,7 @@ namespace ConsoleApplication1.util
             X509Certificate2 cert = assinatura.getCertificado();
             if (cert != null && IsA3(cert.Subject) && Configuracao.instance().getLembrarSenha())
             {
-                LogarToken(assinatura.getSenhaCertificado(), assinatura.getTipoProcedorCSP(), assinatura.getProvedorCSP());
+                LogarToken(assinatura.getSenhaCertificado(), assinatura.getTipoProvedorCSP(), assinatura.getProvedorCSP());
             }
         }
     }
