@@ -38,15 +38,13 @@ namespace ConsoleApplication1
             // direct connection.
             if (usaProxy())
             {
-                WebProxy webproxy = null;
-
                 // The configured values are the proxy's address, user and password.
                 String url = getProxyURL();
                 String usuario = getProxyUsuario();
                 String senha = getProxySenha();
                 ICredentials credentials = new NetworkCredential(usuario, senha);
                 // The second argument bypasses the proxy for local addresses.
-                webproxy = new WebProxy(url, true, null, credentials);
+                WebProxy webproxy = new WebProxy(url, true, null, credentials);
                 soap.Proxy = webproxy;
             }
 

@@ -105,7 +105,7 @@ namespace ConsoleApplication1
                 // OpenExistingOnly makes Open throw instead of creating the store when it does not
                 // exist; the finally block still closes it.
                 store.Open(OpenFlags.OpenExistingOnly);
-                X509Certificate2Collection collection = (X509Certificate2Collection)store.Certificates;
+                X509Certificate2Collection collection = store.Certificates;
                 foreach (X509Certificate2 x509 in collection)
                 {
                     retorno.Add(x509.Subject);
@@ -136,7 +136,6 @@ namespace ConsoleApplication1
 
                 StringBuilder sb = new StringBuilder();
 
-                dwIndex = 0;
                 // The first call, with a null buffer, only fills in the name length for this
                 // index; the loop ends when no provider exists at dwIndex.
                 while (CryptEnumProviders(dwIndex, 0, 0, ref dwProvType, null, ref cchProvName))
@@ -168,9 +167,7 @@ namespace ConsoleApplication1
         /**
          * Assina o xml passado
          */
-        public XmlDocument assinaXML(XmlDocument xml, string nomeTag, string nomeCertificado, string pinA3, int tipoCSP, string nomeCSP) {
-
-            XmlDocument xmlDoc = xml;
+        public XmlDocument assinaXML(XmlDocument xmlDoc, string nomeTag, string nomeCertificado, string pinA3, int tipoCSP, string nomeCSP) {
 
             // The certificate is looked up by exact Subject, not the configured one.
             X509Certificate2 cert = getCertificado(nomeCertificado);                
@@ -471,14 +468,12 @@ namespace ConsoleApplication1
 
         public X509Certificate2 getCertificado()
         {
-            X509Certificate2 cert = obterCertificadoRepositorio(Configuracao.instance().getNomeCertificado());
-            return cert;
+            return obterCertificadoRepositorio(Configuracao.instance().getNomeCertificado());
         }
 
         public X509Certificate2 getCertificado(string nome)
         {
-            X509Certificate2 cert = obterCertificadoRepositorio(nome);
-            return cert;
+            return obterCertificadoRepositorio(nome);
         }
 
         /**

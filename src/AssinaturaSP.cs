@@ -437,8 +437,7 @@ namespace ConsoleApplication1
         }
         public String getProxySenha()
         {
-            String senha = DescriptografarAscii(getIniFile().IniReadValue(SECAO, CHAVE_PROXY_SENHA));
-            return senha;
+            return DescriptografarAscii(getIniFile().IniReadValue(SECAO, CHAVE_PROXY_SENHA));
         }
         public void setSenhaCertificado(String senha)
         {
@@ -447,8 +446,7 @@ namespace ConsoleApplication1
         }
         public String getSenhaCertificado()
         {
-            String senha = DescriptografarAscii(getIniFile().IniReadValue(SECAO, CHAVE_SENHA_CERTIFICADO));
-            return senha;
+            return DescriptografarAscii(getIniFile().IniReadValue(SECAO, CHAVE_SENHA_CERTIFICADO));
         }
         public int getTimeOut()
         {
@@ -473,7 +471,7 @@ namespace ConsoleApplication1
         {
             String data = getIniFile().IniReadValue(SECAO, CHAVE_PRAZO_CERTIFICADO);
 
-            if (data != null && ! "".Equals(data.Trim())) return DateTime.Parse(getIniFile().IniReadValue(SECAO, CHAVE_PRAZO_CERTIFICADO));
+            if (data != null && ! "".Equals(data.Trim())) return DateTime.Parse(data);
             return null;
         }
         public void setValidadeCertificado(DateTime? data)

@@ -10,7 +10,6 @@ namespace ConsoleApplication1
     class ValidaXSD
     {
         private XmlSchemaSet schemas;
-        private ValidationEventHandler validationEventHandler;
         private List<string> erros = new List<string>();
 
         public ValidaXSD() { }
@@ -76,7 +75,6 @@ namespace ConsoleApplication1
         private void carregaXSD(String tipo)
         {
             XmlSchemaSet xmlSchemaSet = new XmlSchemaSet();
-            validationEventHandler = new ValidationEventHandler(validationHandler);
             FileInfo[] arquivosXSD = obtemXSDTipo(tipo);
             foreach (FileInfo file in arquivosXSD)
             {
