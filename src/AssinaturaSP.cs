@@ -215,17 +215,15 @@ namespace ConsoleApplication1
             {
                 valorTotal += double.Parse(obtemCampoNumerico("ValorTotal", item, 15, 2));
             }
-            double valorDeducao;
+            double valorDeducao = 0;
 
             if (obtemCampo("Deducoes", elemento).Length > 0)
             {
-                valorDeducao = 0;
                 foreach (XmlNode deducao in elemento.SelectNodes("Deducoes/Deducao"))
                 {
                     valorDeducao += double.Parse(obtemCampoNumerico("ValorDeduzir", deducao, 15, 2));
                 }
             }
-            else valorDeducao = 0;
             sb.Append((valorTotal - valorDeducao).ToString().PadLeft(15, '0'));
             sb.Append(valorDeducao.ToString().PadLeft(15, '0'));
             
