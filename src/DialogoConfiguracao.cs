@@ -81,10 +81,11 @@ namespace ConsoleApplication1
             cmbCertificado.SelectedItem = assinatura.getNomeCertificado();
 
             cmbCSP.DisplayMember = "Name";
+            string nomeCSP = assinatura.getProvedorCSP();
             foreach (ProviderNameType csp in assinatura.obterListaCSPs())
             {
                 cmbCSP.Items.Add(csp);
-                if (csp.Name == assinatura.getProvedorCSP()) cmbCSP.SelectedItem = csp;
+                if (csp.Name == nomeCSP) cmbCSP.SelectedItem = csp;
             }
 
             txtSenha.Text = assinatura.getSenhaCertificado();
@@ -94,10 +95,11 @@ namespace ConsoleApplication1
             cmbTipoNota.SelectedItem = configuracao.getTipoNota();
 
             // getTipoAmbiente le as tres primeiras letras do valor gravado
+            string tipoAmbiente = configuracao.getTipoAmbiente();
             foreach (string ambiente in new string[] { "HOM - Homologação", "PRD - Produção" })
             {
                 cmbAmbiente.Items.Add(ambiente);
-                if (ambiente.StartsWith(configuracao.getTipoAmbiente() + " ")) cmbAmbiente.SelectedItem = ambiente;
+                if (ambiente.StartsWith(tipoAmbiente + " ")) cmbAmbiente.SelectedItem = ambiente;
             }
 
             txtProxyURL.Text = configuracao.getProxyURL();
